@@ -61,8 +61,13 @@ public class AIController : MonoBehaviour {
         PathFind.removeAgent(this);
     }
     #endregion
-    public Vector2 getMoveToPosFromPath() {
+    private const float REACH_DISTANCE = 0.5f;
 
-        return Vector2.zero;
+    public Vector2 getMoveToPosFromPath() {
+        // Nodes the agent stands within REACH_DISTANCE of are reached, and dropped from the path.
+        while (nodePath.Count > 0 && (nodePath[0] == null || Vector2.Distance(transform.position, nodePath[0].transform.position) < REACH_DISTANCE)) {
+            nodePath.RemoveAt(0);
+        }
+        return nodePath.Count > 0 ? (Vector2)nodePath[0].transform.position : toPos;
     }
 }

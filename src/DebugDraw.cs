@@ -88,8 +88,8 @@ public class DebugDraw : MonoBehaviour
 
         Vector2 dir = (fromPos - toPos).normalized;
 
-        Vector2 leftEndRot = (Quaternion.AngleAxis(finAngle, Vector3.forward) * dir * finLength) + toPos;
-        Vector2 rightEndRot = (Quaternion.AngleAxis(-finAngle, Vector3.forward) * dir * finLength) + toPos;
+        Vector2 leftEndRot = (Quaternion.AngleAxis(finAngle, Vector3.forward) * dir * finLength) + (Vector3)toPos;
+        Vector2 rightEndRot = (Quaternion.AngleAxis(-finAngle, Vector3.forward) * dir * finLength) + (Vector3)toPos;
 
         Debug.DrawLine(toPos, leftEndRot, color);
         Debug.DrawLine(toPos, rightEndRot, color);

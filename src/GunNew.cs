@@ -106,7 +106,7 @@ public class GunNew : MonoBehaviour
 
     public bool hasBullet ()
     {
-        return true; 
+        return bullet > 0;
     }
 
     public bool hasCoolDown ()

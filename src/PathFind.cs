@@ -56,6 +56,62 @@ public class PathFind : MonoBehaviour {
         Vector2 fromPos = agent.fromPos;
         Vector2 toPos = agent.toPos;
 
+        agent.nodePath = new List<Node>();
+        Node[] nodes = FindObjectsOfType<Node>();
+        if (nodes.Length == 0) {
+            return;
+        }
+        Node start = nearestNode(nodes, fromPos);
+        Node goal = nearestNode(nodes, toPos);
+
+        // Dijkstra over the neighboor links, by the distance between nodes.
+        Dictionary<Node, float> distance = new Dictionary<Node, float> { { start, 0f } };
+        Dictionary<Node, Node> previous = new Dictionary<Node, Node>();
+        List<Node> open = new List<Node> { start };
+        while (open.Count > 0) {
+            Node current = open[0];
+            foreach (Node node in open) {
+                if (distance[node] < distance[current]) {
+                    current = node;
+                }
+            }
+            open.Remove(current);
+            if (current == goal) {
+                break;
+            }
+            foreach (Node next in current.neighboor) {
+                if (next == null) {
+                    continue;
+                }
+                float d = distance[current] + Vector2.Distance(current.transform.position, next.transform.position);
+                if (!distance.ContainsKey(next) || d < distance[next]) {
+                    distance[next] = d;
+                    previous[next] = current;
+                    if (!open.Contains(next)) {
+                        open.Add(next);
+                    }
+                }
+            }
+        }
+
+        // No path joins them: the path stays empty.
+        if (!distance.ContainsKey(goal)) {
+            return;
+        }
+        for (Node node = goal; node != start; node = previous[node]) {
+            agent.nodePath.Insert(0, node);
+        }
+        agent.nodePath.Insert(0, start);
+    }
+
+    private static Node nearestNode(Node[] nodes, Vector2 pos) {
+        Node nearest = nodes[0];
+        foreach (Node node in nodes) {
+            if (Vector2.Distance(node.transform.position, pos) < Vector2.Distance(nearest.transform.position, pos)) {
+                nearest = node;
+            }
+        }
+        return nearest;
     }
     #endregion
 

@@ -3,7 +3,7 @@ using UnityEngine.Networking;
 using UnityEngine.Assertions;
 
 [RequireComponent(typeof(NetworkIdentity))]
-public class SnapShotNetSync : SnapShotBase
+public partial class SnapShotNetSync : SnapShotBase
 {
     [Header("Send Buffer")]
     public bool[] sendBuf_snapShot_b;

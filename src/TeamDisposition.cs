@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class TeamDisposition : MonoBehaviour
 {
+    public Faction faction;
+
     // Start is called before the first frame update
     void Start()
     {
