@@ -137,7 +137,7 @@ namespace UnityEngine
         // Quitting: OnApplicationQuit, then every object destroyed.
         public static void quit() {
             behaviours().ForEach(b => b.call("OnApplicationQuit"));
-            objects.Where(go => go.transform.parent == null).ToList().ForEach(go => go.destroyNow());
+            objects.Where(go => go.transform.parent == null && !go.isPrefab).ToList().ForEach(go => go.destroyNow());
         }
 
         public static void drawGizmos() { behaviours().ForEach(b => b.call("OnDrawGizmos")); }

@@ -21,7 +21,6 @@ namespace UnityEngine
         // Distance along a unit direction to where the ray enters the shape; 0 from inside, -1 for a miss.
         internal abstract float raycast(Vector2 origin, Vector2 direction, float distance);
         internal abstract bool overlapsBox(Vector2 min, Vector2 max);
-        public abstract Bounds bounds { get; }
 
         protected Vector2 worldPoint(Vector2 local) { return transform.localToWorldMatrix.MultiplyPoint(local); }
     }
@@ -85,7 +84,7 @@ namespace UnityEngine
             }));
         }
 
-        public override Bounds bounds {
+        public Bounds bounds {
             get {
                 Vector2[] points = outlines().SelectMany(o => o).ToArray();
                 var min = new Vector2(points.Min(p => p.x), points.Min(p => p.y));
@@ -150,8 +149,6 @@ namespace UnityEngine
             var nearest = new Vector2(Mathf.Clamp(c.x, min.x, max.x), Mathf.Clamp(c.y, min.y, max.y));
             return Vector2.Distance(nearest, c) <= worldRadius;
         }
-
-        public override Bounds bounds { get { return new Bounds(centre, Vector3.one * 2 * worldRadius); } }
     }
 
     public static class Physics2D
