@@ -13,6 +13,16 @@ public class ViewTests : HostTest
         typeof(CharacterControlNetBase).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { target });
     }
 
+    // Scrolling far either way stops at the zoom bounds.
+    static void zoomsWithin(Camera camera, float min, float max) {
+        Host.scroll(-40);
+        Host.frame();
+        Assert.Equal(max, camera.orthographicSize);
+        Host.scroll(40);
+        Host.frame();
+        Assert.Equal(min, camera.orthographicSize);
+    }
+
     [Fact]
     public void characterControlPushesSnapsAndTurnsItsBody()
     {
@@ -53,12 +63,7 @@ public class ViewTests : HostTest
         Host.frames(20);
         Assert.True(player.transform.position.x > 0);
         near(player.transform.position + Vector3.back * 10, camera.transform.position);
-        Host.scroll(-40);
-        Host.frame();
-        Assert.Equal(30, camera.orthographicSize);
-        Host.scroll(40);
-        Host.frame();
-        Assert.Equal(10, camera.orthographicSize);
+        zoomsWithin(camera, 10, 30);
     }
 
     [Fact]
@@ -75,12 +80,7 @@ public class ViewTests : HostTest
         Assert.True(position.y > 0);
         Assert.Equal(-position.x, position.y, 4);
         near(position + Vector3.back * 10, camera.transform.position);
-        Host.scroll(-40);
-        Host.frame();
-        Assert.Equal(30, camera.orthographicSize);
-        Host.scroll(40);
-        Host.frame();
-        Assert.Equal(5, camera.orthographicSize);
+        zoomsWithin(camera, 5, 30);
     }
 
     [Fact]
