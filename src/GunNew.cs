@@ -34,8 +34,8 @@ public class GunNew : MonoBehaviour
 
     private void Awake()
     {
-        // Created in Awake from muzzleTransform, so that field must already be assigned before the
-        // Start fallback lookup runs.
+        // Created in Awake from muzzleTransform, falling back to the child named "muzzle".
+        if (muzzleTransform == null) { muzzleTransform = transform.Find("muzzle"); }
         muzzleFlash = Instantiate(muzzleFlashPrefab, muzzleTransform.position, transform.rotation, transform).GetComponent<ParticleSystem>();
         muzzleFlash.Stop();
     }

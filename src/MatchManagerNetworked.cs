@@ -86,7 +86,7 @@ public class MatchManagerNetworked : NetworkBehaviour {
 
             }
 
-        } else if (SceneManager.GetSceneAt(level).name == LobbyManager.l_singleton.lobbyScene) {    // destroy spectator when back to lobby scene
+        } else if (SceneManager.GetActiveScene().name == LobbyManager.l_singleton.lobbyScene) {    // destroy spectator when back to lobby scene
             if(serverMapSpectator != null) {
                 // The spectator is cleared along with being destroyed so that the next play scene
                 // spawns a fresh one.

@@ -54,7 +54,7 @@ public class NetMetrics : MonoBehaviour
 
     SnapShotNetSync tryGetLocalPlayerNetSync ()
     {
-        // Searches the scene again only while no instances have been found yet.
+        // Searches the scene again while the local player has not been found.
         if (netSyncs == null || netSyncs.Length == 0)
         {
             netSyncs = GameObject.FindObjectsOfType<SnapShotNetSync>();
@@ -77,6 +77,7 @@ public class NetMetrics : MonoBehaviour
             }
         }
 
+        netSyncs = null;
         return null;
     }
 }

@@ -118,14 +118,14 @@ public class Node_Generator : MonoBehaviour {
         Vector2[] vec_position = new Vector2[numCircularNode];
         Vector2 targetDirVec = new Vector2(radius,0);
         for (int i = 0; i < numCircularNode; i++) {
-            vec_position[i] = (Quaternion.AngleAxis(theta_n*i, Vector3.forward) * targetDirVec) + (Vector3)circleCollider.transform.position;
+            vec_position[i] = (Quaternion.AngleAxis(theta_n*i, Vector3.forward) * targetDirVec) + circleCollider.bounds.center;
         }
         return vec_position;
     }
 
     private Vector2[] getNodePositions_box(BoxCollider2D boxCollider) {
         Matrix4x4 dirMat = boxCollider.transform.localToWorldMatrix;
-        Vector2 posVec = boxCollider.transform.position;
+        Vector2 posVec = boxCollider.bounds.center;
 
         Vector2[] vec_position = new Vector2[4];
 
@@ -133,7 +133,7 @@ public class Node_Generator : MonoBehaviour {
         Vector2 min = boxCollider.bounds.min;
 
         // Corners go counter-clockwise from the top right, in local space, through the transform's
-        // matrix.
+        // matrix, round the box's centre.
         vec_position[0] = (Vector2)(dirMat * new Vector2(boxCollider.size.x / 2, boxCollider.size.y / 2)) + posVec;
         vec_position[1] = (Vector2)(dirMat * new Vector2(boxCollider.size.x / -2, boxCollider.size.y / 2)) + posVec;
         vec_position[2] = (Vector2)(dirMat * new Vector2(boxCollider.size.x / -2, boxCollider.size.y / -2)) + posVec;
@@ -149,7 +149,7 @@ public class Node_Generator : MonoBehaviour {
         Vector2[] vec_position = polyCollider.GetPath(pathIndex);
 
         for (int i = 0; i < vec_position.Length; i++) {
-            vec_position[i] = (Vector2)(dirMat * vec_position[i]) + posVec;
+            vec_position[i] = (Vector2)(dirMat * (vec_position[i] + polyCollider.offset)) + posVec;
         }
 
         return vec_position;

@@ -103,6 +103,16 @@ public class GunTests : HostTest
     }
 
     [Fact]
+    public void gunWithoutMuzzleFieldFlashesAtItsMuzzleChild()
+    {
+        Host.set(Game.gunPrefab.GetComponent<GunNew>(), "muzzleTransform", null);
+        GameObject g = gun(1);
+        Host.frame();
+        Assert.True(g.GetComponent<GunNew>().getMuzzle() == new Vector2(2, 0)
+            && g.GetComponentsInChildren<ParticleSystem>()[0].transform.position == new Vector3(2, 0));
+    }
+
+    [Fact]
     public void bulletFliesAlongItsRightAxisAndDamagesWhatItHits()
     {
         BulletNew b = bullet(new Vector3(0, 5), -90, true, 1 << Game.playerLayer);

@@ -110,6 +110,17 @@ public class MatchTests : HostTest
     }
 
     [Fact]
+    public void lobbySceneAtAnyBuildIndexClearsTheSpectator()
+    {
+        LobbyManager lobby = serverLobby();
+        Host.load("Play");
+        Host.addScene("Second Lobby", () => {});
+        lobby.lobbyScene = "Second Lobby";
+        Host.load("Second Lobby");
+        Assert.Empty(spectators());
+    }
+
+    [Fact]
     public void secondMatchManagerDestroysItself()
     {
         serverLobby();

@@ -72,6 +72,24 @@ public class PathTests : HostTest
     }
 
     [Fact]
+    public void cornerNodesStandRoundCollidersOffsetFromTheirTransforms()
+    {
+        Game.wall(new Vector3(-5, 0), new Vector2(2, 2)).offset = new Vector2(0, 2);
+        GameObject round = new GameObject("circle") { layer = Game.terrainLayer };
+        round.transform.position = new Vector3(5, 0);
+        CircleCollider2D circle = round.AddComponent<CircleCollider2D>();
+        circle.radius = 1;
+        circle.offset = new Vector2(0, 2);
+        PolygonCollider2D l = new GameObject("L") { layer = Game.terrainLayer }.AddComponent<PolygonCollider2D>();
+        l.SetPath(0, lShape);
+        l.offset = new Vector2(0, -4);
+        generate();
+        Assert.Equal(4, new[] { at(-5 + c, 2 + c), at(-5 - c, 2 + c), at(-5 - c, 2 - c), at(-5 + c, 2 - c) }.Count(n => n != null));
+        Assert.Equal(8, Object.FindObjectsOfType<Node>().Count(n => Mathf.Abs(Vector2.Distance(n.transform.position, new Vector2(5, 2)) - 1.1f) < 0.01f));
+        Assert.NotNull(at(2 + g, -4 - g));
+    }
+
+    [Fact]
     public void agentGetsShortestPathAndFollowsItToToPos()
     {
         new GameObject("path finder").AddComponent<PathFind>();

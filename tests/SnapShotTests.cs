@@ -82,14 +82,17 @@ public class SnapShotTests : HostTest
     public void netMetricsShowsSendRateAndTimeWeightedLatency()
     {
         Host.isClient = true;
-        SnapShotNetSync sync = netSync(true);
+        netSync(false); // an NPC is there before the local player spawns
         Text rate = new GameObject("rate").AddComponent<Text>(), latency = new GameObject("latency").AddComponent<Text>();
         Host.set(new GameObject("metrics").AddComponent<NetMetrics>(), "sendRateDisplay", rate, "latencyDisplay", latency);
+        Host.frame(0);
+        SnapShotNetSync sync = netSync(true);
         rpc(sync, floats(4, -0.125f));
         Host.frame(0.75f);
+        int counted = sent; // the metrics update before the player sends
         rpc(sync, floats(4, 0.75f));
         Host.frame(0.5f);
-        Assert.Equal(System.Math.Round(sent / 1.25 / 1000, 1) + " kb/sec sendrate", rate.text);
+        Assert.Equal(System.Math.Round(counted / 1.25 / 1000, 1) + " kb/sec sendrate", rate.text);
         Assert.Equal("75 ms latency", latency.text);
     }
 

@@ -130,6 +130,7 @@ namespace UnityEngine
         Vector2 centre { get { return worldPoint(offset); } }
         // Unity scales the radius by the larger of the x and y scales.
         float worldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
+        public Bounds bounds { get { return new Bounds(centre, Vector3.one * 2 * worldRadius); } }
 
         internal override bool contains(Vector2 point) { return Vector2.Distance(point, centre) <= worldRadius; }
         internal override float distanceTo(Vector2 point) { return Mathf.Max(0, Vector2.Distance(point, centre) - worldRadius); }

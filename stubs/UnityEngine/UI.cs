@@ -43,10 +43,5 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static Scene GetActiveScene() { return new Scene { name = Host.sceneName(Host.activeScene) }; }
-
-        public static Scene GetSceneAt(int index) {
-            if (index != 0 || Host.activeScene < 0) { throw new ArgumentException("Invalid scene index " + index); }
-            return GetActiveScene();
-        }
     }
 }
