@@ -34,7 +34,7 @@ public static class Game
         gunPrefab = Host.prefab("gun");
         gunPrefab.layer = gunLayer;
         gunPrefab.AddComponent<NetworkTransform>();
-        gunPrefab.AddComponent<Attachmentment>();
+        gunPrefab.AddComponent<Attachment>();
         gunPrefab.AddComponent<BoxCollider2D>();
         Host.prefab("renderer", gunPrefab.transform).AddComponent<SpriteRenderer>();
         Transform muzzle = Host.prefab("muzzle", gunPrefab.transform).transform;

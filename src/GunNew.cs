@@ -13,7 +13,7 @@ public class GunNew : MonoBehaviour
     [SerializeField] Transform muzzleTransform = null;
 
 
-    Attachmentment attachment;
+    Attachment attachment;
     NetworkTransform networkTransform;
     BoxCollider2D collider;
     [SerializeField] Transform rendererTransform;
@@ -44,7 +44,7 @@ public class GunNew : MonoBehaviour
     void Start()
     {
         //Fetch Component
-        attachment = GetComponent<Attachmentment>();
+        attachment = GetComponent<Attachment>();
         networkTransform = GetComponent<NetworkTransform>();
         collider = GetComponent<BoxCollider2D>();
         // Falls back to child objects named "renderer" and "muzzle" when none are assigned.

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Keeps this object on the position and rotation of the transform it is attached to, each frame.
 /// </summary>
-public class Attachmentment : MonoBehaviour
+public class Attachment : MonoBehaviour
 {
     Transform attachTransform = null;
 
