@@ -26,7 +26,7 @@ public class HealthNetSync : MonoBehaviour {
         netSync = GetComponent<SnapShotNetSync>();
         // Seeds the receive slot so a client reads the starting health before the first snapshot
         // arrives.
-        netSync.receiveBuf_snapShot_f[5] = health;
+        netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.Health] = health;
 
         // Stored in Start so the value is still known in OnDestroy.
         isLocalPlayerOnDestroy = netSync.isLocalPlayer;
@@ -35,10 +35,10 @@ public class HealthNetSync : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         if (!netSync.isServer) {
-            health = netSync.receiveBuf_snapShot_f[5];
+            health = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.Health];
         } else {
             //if server
-            netSync.sendBuf_snapShot_f[5] = health;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Health] = health;
             if (health <= 0) {
                 // The server removes the object for everyone once health reaches zero or less.
                 NetworkServer.Destroy(gameObject);

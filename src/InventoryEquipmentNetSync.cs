@@ -45,18 +45,18 @@ public class InventoryEquipmentNetSync : MonoBehaviour
     GameObject prevActiveWeapon = null;
     float lastKeyDownDrop = 0.0f;
     void Update() {
-        bool serverSent = prevServerBroadcastTime < netSync.receiveBuf_snapShot_f[2];
-        prevServerBroadcastTime = netSync.receiveBuf_snapShot_f[2];
+        bool serverSent = prevServerBroadcastTime < netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.ServerTime];
+        prevServerBroadcastTime = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.ServerTime];
         
-        bool localPlayerSent = prevLocalPlayerTime < netSync.receiveBuf_snapShot_f[3];
-        prevLocalPlayerTime = netSync.receiveBuf_snapShot_f[3];
+        bool localPlayerSent = prevLocalPlayerTime < netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.LocalPlayerTime];
+        prevLocalPlayerTime = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.LocalPlayerTime];
         
         if(netSync.hasAuthority) {
-            netSync.sendBuf_snapShot_b[2] = Input.GetKey(keyUse);
+            netSync.sendBuf_snapShot_b[(int)eSnapShot_bool.Key_Use] = Input.GetKey(keyUse);
         }
         else if(netSync.isServer) {
-            netSync.sendBuf_snapShot_b[2] = netSync.receiveBuf_snapShot_b[2];
-            if(!prevKeyUse && netSync.receiveBuf_snapShot_b[2]) {
+            netSync.sendBuf_snapShot_b[(int)eSnapShot_bool.Key_Use] = netSync.receiveBuf_snapShot_b[(int)eSnapShot_bool.Key_Use];
+            if(!prevKeyUse && netSync.receiveBuf_snapShot_b[(int)eSnapShot_bool.Key_Use]) {
                 prevKeyUse = true;
                 Collider2D cand = Physics2D.OverlapCircle(transform.position, PICKUP_RADIUS, pickupLayerMask);
                 if(cand != null) {
@@ -71,7 +71,7 @@ public class InventoryEquipmentNetSync : MonoBehaviour
                     }
                 }
             }
-            prevKeyUse = netSync.receiveBuf_snapShot_b[2];
+            prevKeyUse = netSync.receiveBuf_snapShot_b[(int)eSnapShot_bool.Key_Use];
         }
 
 
@@ -88,16 +88,16 @@ public class InventoryEquipmentNetSync : MonoBehaviour
         }
 
         if(!netSync.isServer) {
-            slots[0] = netSync.receiveBuf_snapShot_go[1];
-            slots[1] = netSync.receiveBuf_snapShot_go[2];
-            slots[2] = netSync.receiveBuf_snapShot_go[3];
-            slots[3] = netSync.receiveBuf_snapShot_go[4];
+            slots[0] = netSync.receiveBuf_snapShot_go[(int)eSnapShot_gameObject.Inventory_Slot1];
+            slots[1] = netSync.receiveBuf_snapShot_go[(int)eSnapShot_gameObject.Inventory_Slot2];
+            slots[2] = netSync.receiveBuf_snapShot_go[(int)eSnapShot_gameObject.Inventory_Slot3];
+            slots[3] = netSync.receiveBuf_snapShot_go[(int)eSnapShot_gameObject.Inventory_Slot4];
         }
         else {
-            netSync.sendBuf_snapShot_go[1] = slots[0];
-            netSync.sendBuf_snapShot_go[2] = slots[1];
-            netSync.sendBuf_snapShot_go[3] = slots[2];
-            netSync.sendBuf_snapShot_go[4] = slots[3];
+            netSync.sendBuf_snapShot_go[(int)eSnapShot_gameObject.Inventory_Slot1] = slots[0];
+            netSync.sendBuf_snapShot_go[(int)eSnapShot_gameObject.Inventory_Slot2] = slots[1];
+            netSync.sendBuf_snapShot_go[(int)eSnapShot_gameObject.Inventory_Slot3] = slots[2];
+            netSync.sendBuf_snapShot_go[(int)eSnapShot_gameObject.Inventory_Slot4] = slots[3];
             
             netSync.sendBuf_snapShot_s[5] = (short)(slots[0] != null ? slots[0].GetComponent<GunNew>().bullet : -1);
             netSync.sendBuf_snapShot_s[6] = (short)(slots[1] != null ? slots[1].GetComponent<GunNew>().bullet : -1);
@@ -120,11 +120,11 @@ public class InventoryEquipmentNetSync : MonoBehaviour
             }
         }
         else {
-            _activeSlotIndex = (short) Mathf.Clamp(netSync.receiveBuf_snapShot_s[4], 1, 4);
+            _activeSlotIndex = (short) Mathf.Clamp(netSync.receiveBuf_snapShot_s[(int)eSnapShot_short.Inventory_ActiveSlotIndex], 1, 4);
         }
         
         if(netSync.hasAuthority || netSync.isServer) {
-            netSync.sendBuf_snapShot_s[4] = _activeSlotIndex;
+            netSync.sendBuf_snapShot_s[(int)eSnapShot_short.Inventory_ActiveSlotIndex] = _activeSlotIndex;
         }
 
         for(var i = 0; i < slots.Count; ++i) {

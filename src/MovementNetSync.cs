@@ -49,28 +49,28 @@ public class MovementNetSync : MonoBehaviour
             }
             RB.AddForce(inputs.normalized*moveSpeed*Time.deltaTime);
 
-            netSync.sendBuf_snapShot_f[6] = RB.position.x;
-            netSync.sendBuf_snapShot_f[7] = RB.position.y;
-            netSync.sendBuf_snapShot_f[8] = RB.rotation;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_X] = RB.position.x;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_Y] = RB.position.y;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Movement_Angle] = RB.rotation;
         }
         else if(netSync.isServerNPC) {
             
-            netSync.sendBuf_snapShot_f[6] = RB.position.x;
-            netSync.sendBuf_snapShot_f[7] = RB.position.y;
-            netSync.sendBuf_snapShot_f[8] = RB.rotation;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_X] = RB.position.x;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_Y] = RB.position.y;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Movement_Angle] = RB.rotation;
         }
         else {
             if(netSync.isServer) {
-                netSync.sendBuf_snapShot_f[6] = netSync.receiveBuf_snapShot_f[6];
-                netSync.sendBuf_snapShot_f[7] = netSync.receiveBuf_snapShot_f[7];
-                netSync.sendBuf_snapShot_f[8] = netSync.receiveBuf_snapShot_f[8];
+                netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_X] = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_X];
+                netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_Y] = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_Y];
+                netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Movement_Angle] = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.Movement_Angle];
             }
             
 
             Vector2 predictedPos;
-            predictedPos.x = netSync.receiveBuf_snapShot_f[6];
-            predictedPos.y = netSync.receiveBuf_snapShot_f[7];
-            float predictedRot = netSync.receiveBuf_snapShot_f[8];
+            predictedPos.x = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_X];
+            predictedPos.y = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.Movement_Pos_Y];
+            float predictedRot = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.Movement_Angle];
 
             RB.velocity = Vector2.zero;
             RB.angularVelocity = 0.0f;

@@ -20,21 +20,21 @@ public class ServerTimeNetSync : NetworkBehaviour
     void Update()
     {
         if(isLocalPlayer) {
-            netSync.sendBuf_snapShot_f[3] = Time.realtimeSinceStartup;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.LocalPlayerTime] = Time.realtimeSinceStartup;
         }
 
         if(isServer) {
-            netSync.sendBuf_snapShot_f[2] = Time.realtimeSinceStartup;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.ServerTime] = Time.realtimeSinceStartup;
         }
         else {
-            float new_serverTime = netSync.receiveBuf_snapShot_f[2];
+            float new_serverTime = netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.ServerTime];
             _syncL_serverTime_predicted = (new_serverTime!=serverTime_snapShot_prev) ? new_serverTime : _syncL_serverTime_predicted;
             serverTime_snapShot_prev = new_serverTime;
             _syncL_serverTime_predicted += Time.deltaTime;
 
-            netSync.sendBuf_snapShot_f[1] = _syncL_serverTime_predicted;
+            netSync.sendBuf_snapShot_f[(int)eSnapShot_float.Time_ServerTimePredictedByClient] = _syncL_serverTime_predicted;
 
-            latency = (netSync.receiveBuf_snapShot_f[2] - netSync.receiveBuf_snapShot_f[1])*1000.0f;
+            latency = (netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.ServerTime] - netSync.receiveBuf_snapShot_f[(int)eSnapShot_float.Time_ServerTimePredictedByClient])*1000.0f;
         }
     }
 }

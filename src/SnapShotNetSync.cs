@@ -53,7 +53,7 @@ public partial class SnapShotNetSync : SnapShotBase
         }
 
         if(isServer) {
-            sendBuf_snapShot_b[1] = Application.isBatchMode;
+            sendBuf_snapShot_b[(int)eSnapShot_bool.ServerBatchMode] = Application.isBatchMode;
         }
 
         if(isServer && (isBroadcastCoolDownExpired || quickRelayClientCommands)) {
