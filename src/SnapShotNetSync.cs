@@ -32,12 +32,12 @@ public partial class SnapShotNetSync : SnapShotBase
         const int f_size = 13;
         const int go_size = 6;
 
-        sendBuf_snapShot_b = new [] { false, false, false, false, false, false };
+        sendBuf_snapShot_b = new bool[b_size];
         sendBuf_snapShot_s = new short[s_size];
         sendBuf_snapShot_f = new float[f_size];
         sendBuf_snapShot_go = new GameObject[go_size];
 
-        receiveBuf_snapShot_b = new [] { false, false, false, false, false, false };
+        receiveBuf_snapShot_b = new bool[b_size];
         receiveBuf_snapShot_s = new short[s_size];
         receiveBuf_snapShot_f = new float[f_size];
         receiveBuf_snapShot_go = new GameObject[go_size];
