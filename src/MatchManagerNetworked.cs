@@ -47,7 +47,7 @@ public class MatchManagerNetworked : NetworkBehaviour {
         // keep record on control status variables
         if (isServer) { // server only control these vars
                         // convey controller's vars to sync vars
-            numPlayersConnected = ((NetworkManager)LobbyManager.l_singleton).numPlayers;
+            numPlayersConnected = LobbyManager.l_singleton.numPlayers;
             // Copied from the lobby manager every frame so clients see lobby numbers through the
             // sync vars.
             minimumPlayersToStart = LobbyManager.l_singleton.minPlayers;

@@ -69,7 +69,7 @@ public class Node : MonoBehaviour {
     /// </summary>
     public Vector2 getNormalVec(Vector2 bound1DirVec, Vector2 bound2DirVec) {
         float angle = 360f - Vector2.SignedAngle(bound1DirVec, bound2DirVec);
-        return (Vector2)(Quaternion.Euler(0, 0, angle / 2f) * bound2DirVec);
+        return Quaternion.Euler(0, 0, angle / 2f) * bound2DirVec;
     }
 
     /// <summary>
@@ -80,6 +80,6 @@ public class Node : MonoBehaviour {
         Vector2 bound1PositionalVec = bound1Position - thisPosition;
         Vector2 bound2PositionalVec = bound2Position - thisPosition;
         float angle = 360f - Vector2.SignedAngle(bound1PositionalVec, bound2PositionalVec);
-        return (Vector2)(Quaternion.Euler(0, 0, angle / 2f) * bound2PositionalVec).normalized;
+        return (Quaternion.Euler(0, 0, angle / 2f) * bound2PositionalVec).normalized;
     }
 }

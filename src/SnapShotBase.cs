@@ -12,7 +12,7 @@ public abstract class SnapShotBase : NetworkBehaviour
         ++_numUpdateSent; 
         timeLastSent = Time.realtimeSinceStartup;
     }
-    protected bool isSendCoolDownExpired{ get { return Time.realtimeSinceStartup > timeLastSent + (1.0f / (float)sendRatePerSecond); } }
+    protected bool isSendCoolDownExpired{ get { return Time.realtimeSinceStartup > timeLastSent + (1.0f / sendRatePerSecond); } }
 
     public float getLastSendTime() { return timeLastSent; }
 
@@ -23,7 +23,7 @@ public abstract class SnapShotBase : NetworkBehaviour
         ++_numUpdateBroadcast; 
         timeLastBroadcast = Time.realtimeSinceStartup;
     }
-    protected bool isBroadcastCoolDownExpired{ get { return Time.realtimeSinceStartup > timeLastBroadcast + (1.0f / (float)broadcastRatePerSecond); } }
+    protected bool isBroadcastCoolDownExpired{ get { return Time.realtimeSinceStartup > timeLastBroadcast + (1.0f / broadcastRatePerSecond); } }
 
     protected bool snapShotDirty = false;
 
