@@ -58,21 +58,21 @@ public class Node_Generator : MonoBehaviour {
         foreach (RaycastHit2D hit in hits) {
             //filtered by terrain Layer, which will only TERRAIN 2d colliders
 
-            Vector2[] vertexAraay = null;
+            Vector2[] vertexArray = null;
 
             if (hit.collider.GetComponent<CircleCollider2D>() != null) {
-                vertexAraay = getNodePositions_circle(hit.collider.GetComponent<CircleCollider2D>());
-                instantiateNodeToTarget_array(vertexAraay);
+                vertexArray = getNodePositions_circle(hit.collider.GetComponent<CircleCollider2D>());
+                instantiateNodeToTarget_array(vertexArray);
             } else if(hit.collider.GetComponent<BoxCollider2D>() != null) {
-                vertexAraay = getNodePositions_box(hit.collider.GetComponent<BoxCollider2D>());
-                instantiateNodeToTarget_array(vertexAraay);
+                vertexArray = getNodePositions_box(hit.collider.GetComponent<BoxCollider2D>());
+                instantiateNodeToTarget_array(vertexArray);
             } else if (hit.collider.GetComponent<PolygonCollider2D>() != null) {
                 PolygonCollider2D targetCollider = hit.collider.GetComponent<PolygonCollider2D>();
                 for (int i = 0; i < targetCollider.pathCount; i++) {
                     // Each path of a polygon collider is a separate closed outline and gets its
                     // own nodes.
-                    vertexAraay = getNodePositions_poly(targetCollider, i);
-                    instantiateNodeToTarget_array(vertexAraay);
+                    vertexArray = getNodePositions_poly(targetCollider, i);
+                    instantiateNodeToTarget_array(vertexArray);
                 }
             }
         }
@@ -187,9 +187,9 @@ public class Node_Generator : MonoBehaviour {
         }
 
         GameObject newNodeObj = Instantiate(prefabNode, nodeCenterPoint, Quaternion.identity, localWorkSpace_nodes);
-        Node newNodeOof = newNodeObj.GetComponent<Node>();
-        newNodeOof.bound1Vec = prevPoint - thisPoint;
-        newNodeOof.bound2Vec = nextPoint - thisPoint;
+        Node newNode = newNodeObj.GetComponent<Node>();
+        newNode.bound1Vec = prevPoint - thisPoint;
+        newNode.bound2Vec = nextPoint - thisPoint;
 
     }
 
@@ -224,18 +224,18 @@ public class Node_Generator : MonoBehaviour {
         bool isBlocked = Physics2D.Linecast(a.transform.position, b.transform.position, terrainMask).collider != null;
         Vector2 a_normalVec = a.getNormalVec(a.bound1Vec, a.bound2Vec);
         Vector2 a_b = b.transform.position - a.transform.position;
-        float a_angelRangeFromNormal = Vector2.Angle(a.bound1Vec, a.bound2Vec) / 2;
+        float a_angleRangeFromNormal = Vector2.Angle(a.bound1Vec, a.bound2Vec) / 2;
         // The target must lie more than half the bound angle away from the normal.
-        bool isInAngle = Vector2.Angle(a_normalVec, a_b) > a_angelRangeFromNormal;
+        bool isInAngle = Vector2.Angle(a_normalVec, a_b) > a_angleRangeFromNormal;
         return !isBlocked && isInAngle;
     }
 
     public void cleanNodesInWorkSpace() {
         if (localWorkSpace_nodes != null) {
             Node[] allNodesInWorkspace = localWorkSpace_nodes.GetComponentsInChildren<Node>();
-            foreach (Node oof in allNodesInWorkspace) {
+            foreach (Node node in allNodesInWorkspace) {
                 // DestroyImmediate is used so this also works in the editor, outside play mode.
-                DestroyImmediate(oof.gameObject);
+                DestroyImmediate(node.gameObject);
             }
         }
     }
